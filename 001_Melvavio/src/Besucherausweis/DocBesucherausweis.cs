@@ -71,6 +71,11 @@ namespace Melvavio.Besucherausweis
 
             return Size;
         }
+
+        // a plain element has nothing to print; boxes, lines and texts override this
+        public virtual void Draw(IPrinterInterface PrinterInterface)
+        {
+        }
     }
 
     public class DocElementVBox : DocElement

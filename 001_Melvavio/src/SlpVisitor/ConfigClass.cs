@@ -378,6 +378,14 @@ namespace Melvavio.SlpVisitor
             saveConfig();
         }
 
+        /// <summary>
+        /// The basic version takes no command-line parameters; it shows its usage window instead.
+        /// </summary>
+        public void ShowUsage()
+        {
+            new AskPapyrus(this).ShowDialog();
+        }
+
 
         void IConfigInterface.saveConfig(string filename)
         {

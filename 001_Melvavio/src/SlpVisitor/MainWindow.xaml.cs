@@ -29,6 +29,9 @@ namespace Melvavio.SlpVisitor
         /// </summary>
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
+            // this basic version takes no command-line parameters: any parameter shows the usage once
+            if (System.Environment.GetCommandLineArgs().Length > 1)
+                Config.ShowUsage();
         }
 
         /// <summary>
