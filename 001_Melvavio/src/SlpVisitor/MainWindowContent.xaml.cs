@@ -17,7 +17,8 @@ namespace Melvavio.SlpVisitor
 {
     #region Befehle
     /// <summary>
-    /// Routed commands for the info box context menu; bound in the MainWindowContent constructor.
+    /// Routed commands for the info box context menu, bound in the MainWindowContent constructor,
+    /// and for adding and deleting the designer's elements, bound in the designer's window.
     /// </summary>
     public class MyCommands
     {
@@ -25,6 +26,10 @@ namespace Melvavio.SlpVisitor
             "CopyInfoText", "CopyInfoText", typeof(MyCommands));
         public static readonly RoutedUICommand OpenDataFolder = new RoutedUICommand(
             "OpenDataFolder", "OpenDataFolder", typeof(MyCommands));
+        public static readonly RoutedUICommand AddDesignerElement = new RoutedUICommand(
+            "AddDesignerElement", "AddDesignerElement", typeof(MyCommands));
+        public static readonly RoutedUICommand DeleteDesignerElement = new RoutedUICommand(
+            "DeleteDesignerElement", "DeleteDesignerElement", typeof(MyCommands));
     }
     #endregion
 
