@@ -364,9 +364,9 @@ namespace Melvavio.Slp
 			for (int i=0; i < count; i++)
 			{
 				StringBuilder pname = new StringBuilder(1024);
-				// A returned length above the 1024-character buffer is treated as a name that did
-				// not fit.
-				if(SlpGetPrinterName (i, pname, 1024) > 1024)
+				// The printers are numbered from 1. A returned length above the 1024-character
+				// buffer is treated as a name that did not fit.
+				if(SlpGetPrinterName (i + 1, pname, 1024) > 1024)
 				{
 					throw new Exception ("Printer name too long!");
 				}
