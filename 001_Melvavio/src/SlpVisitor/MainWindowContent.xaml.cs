@@ -60,10 +60,11 @@ namespace Melvavio.SlpVisitor
         #region Konstruktor
         public MainWindowContent()
         {
-            // Registers a routed event from an instance constructor; creating a second control
-            // would register the same name twice.
-            melvavioFontChangeEvent = EventManager.RegisterRoutedEvent(
-                "melvavioFontChange", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(MainWindowContent));
+            // The routed event is registered by the first control only; a name can be registered
+            // once per owner type.
+            if (melvavioFontChangeEvent == null)
+                melvavioFontChangeEvent = EventManager.RegisterRoutedEvent(
+                    "melvavioFontChange", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(MainWindowContent));
 
             InitializeComponent();
 
