@@ -134,10 +134,10 @@ namespace Melvavio.Slp
 			}
 
 			byte[] line;
-			Int32Rect rect = new Int32Rect (0, 0, (int)bmp.Width, 1);
+			Int32Rect rect = new Int32Rect (0, 0, bmp.PixelWidth, 1);
 			// One row in bytes, rounded up, so 13 pixels need 2 bytes.
-			line = new byte[(int)Math.Ceiling (bmp.Width / 8d)];
-			int lenOfLastByte = (int)bmp.Width % 8;
+			line = new byte[(int)Math.Ceiling (bmp.PixelWidth / 8d)];
+			int lenOfLastByte = bmp.PixelWidth % 8;
 			// Keeps only the pixels inside the image width in the last byte. For a width of 13, 5
 			// pixels remain. Bits 7 to 3 are set, and BitArray copies bit i to bit i of the byte,
 			// which gives 0xF8.
@@ -180,7 +180,7 @@ namespace Melvavio.Slp
 
 			// Blank rows are not sent as data. They are counted and skipped with vertical tabs.
 			int nBlankLines = 0;
-			for (int y = 0; y < bmp.Height; y++)
+			for (int y = 0; y < bmp.PixelHeight; y++)
 			{
 				//get line
 				rect.Y = y;
@@ -194,7 +194,7 @@ namespace Melvavio.Slp
 				//invert bits, because image was rotated and bits are messed up
 				bits = bits.Not();
 				// A fresh buffer for each row, and the next CopyPixels writes into it.
-				line = new byte[(int)Math.Ceiling (bmp.Width / 8d)];
+				line = new byte[(int)Math.Ceiling (bmp.PixelWidth / 8d)];
 				bits.CopyTo (line, 0);
 				// Inverting also sets the padding bits past the image width. Masking clears them
 				// so they do not print.
@@ -240,9 +240,10 @@ namespace Melvavio.Slp
 			}
 
 			// Blank rows after the last printed row are never sent, and the form feed ends the
-			// label.
+			// label. A label the spooler does not take is an error, not a print.
 			ms.WriteByte (CMD_FORMFEED);
-			RawPrinterHelper.SendBytesToPrinter (printername, ms.ToArray());
+			if (!RawPrinterHelper.SendBytesToPrinter (printername, ms.ToArray()))
+				throw new Exception (string.Format ("MelvavioSlpPrint: the label could not be sent to printer '{0}'!", printername));
 		}
 	}
 
