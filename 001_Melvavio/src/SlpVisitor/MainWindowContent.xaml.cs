@@ -425,7 +425,7 @@ namespace Melvavio.SlpVisitor
 
             // Only with a template loaded, since xmlTemplate is null before the first
             // OpenTemplate.
-            if (cbTemplates.Items.Count > 0)
+            if (xmlTemplate != null)
                 xmlTemplate.setPrinterCropWidth();
         }
 
@@ -518,7 +518,7 @@ namespace Melvavio.SlpVisitor
             {
                 string s = "";
                 s += string.Format("SlpVisitor: {0}\n", GetAssemblyVersion());
-                s += string.Format("SLP SDK: {0}\n", doc.PrinterInterface.GetSdkVersion());
+                s += string.Format("SLP SDK: {0}\n", slpapi.GetSdkVersion());
                 s += string.Format(Conf.getText("DataFolder") + ": {0}", Conf.getDataPath());
                 InfoText.Text = s;
             }
