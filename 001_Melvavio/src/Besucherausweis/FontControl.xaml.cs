@@ -41,6 +41,7 @@ namespace Melvavio.Besucherausweis
         /// </summary>
         public TextControlWithFont textbox; // wenn wir fokussieren, soll die Schrift der Textbox geändert werden
         string ID;
+        bool updatingControl; // UpdateControl is showing papyfont, so selection changes are not edits
         public FontControl()
         {
             InitializeComponent();
@@ -145,11 +146,16 @@ namespace Melvavio.Besucherausweis
 
         private void UpdateValues()
         {
+            if (updatingControl)
+                return;
             papyfont.Bold = (bool)btnBold.IsChecked;
             papyfont.Italic = (bool)btnItalic.IsChecked;
             papyfont.Underline = (bool)btnUnderline.IsChecked;
-            papyfont.Name = cbFonts.SelectedValue.ToString();
-            papyfont.Size = int.Parse(cbSize.SelectedValue.ToString());
+            // A name or size that the lists do not hold selects nothing and stays as it is.
+            if (cbFonts.SelectedValue != null)
+                papyfont.Name = cbFonts.SelectedValue.ToString();
+            if (cbSize.SelectedValue != null)
+                papyfont.Size = int.Parse(cbSize.SelectedValue.ToString());
 
             // The event fires before the bound text control is updated.
             OnFontChanged(new FontChangedEventArgs(papyfont, this.textbox));
@@ -168,12 +174,14 @@ namespace Melvavio.Besucherausweis
             btnItalic.IsChecked = papyfont.Italic;
             btnUnderline.IsChecked = papyfont.Underline;
             // A name that matches no system family leaves family null and clears the font
-            // selection. Once the control has loaded, a changed selection here runs UpdateValues
-            // and raises FontChanged.
+            // selection. The selection changes made here only show papyfont, so UpdateValues
+            // leaves the font alone and raises no FontChanged.
+            updatingControl = true;
             FontFamily family = SysFonts.Find(delegate(FontFamily ff) { return ff.ToString() == papyfont.Name; });
             cbFonts.SelectedItem = family;
             // Only sizes in the list above can match, so a size such as 21 selects no item.
             cbSize.SelectedItem = papyfont.Size;
+            updatingControl = false;
         }
 
         private void cbFonts_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
