@@ -123,6 +123,11 @@ SLPAPI HFONT WINAPI SlpCreateFont(const wchar_t *name, int points, int attribute
                        NONANTIALIASED_QUALITY, DEFAULT_PITCH | FF_DONTCARE, name);
 }
 
+SLPAPI int WINAPI SlpDeleteFont(HFONT font)
+{
+    return DeleteObject(font);
+}
+
 /* measured in the label's DC, so with the fonts that draw */
 static SIZE TextSize(HFONT font, const wchar_t *text)
 {

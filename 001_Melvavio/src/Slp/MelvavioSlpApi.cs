@@ -522,7 +522,8 @@ namespace Melvavio.Slp
 			if (pf.Underline == true)
 				attributes |= Attr_Underline;
 
-			// Each call creates a new native font handle.
+			// Each call creates a new native font handle, which the caller deletes with
+			// SlpDeleteFont.
 			return SlpCreateFont(pf.Name, pf.Size, attributes);
 		}
 
@@ -560,6 +561,7 @@ namespace Melvavio.Slp
 				y - HardwareOffsetY,      // in: Top coordinate xuv bleibt 0
 				hFont,                    // in: Handle to font to be drawn
 				text);                    // in: Text string to be drawn
+			SlpDeleteFont(hFont);
 
 		}
         
@@ -634,6 +636,7 @@ namespace Melvavio.Slp
 			// Both measurements are in dots and are converted to 1/100 mm to match GetPaperSize.
 			rect.X = DotsToMM100 ( SlpGetTextWidth (hFont, text));
 			rect.Y = DotsToMM100 ( SlpGetTextHeight (hFont, text));
+			SlpDeleteFont(hFont);
 
 			return rect;
 		}
