@@ -405,10 +405,11 @@ namespace Melvavio.Slp
 					System.Threading.Thread.Sleep (waittime);
 				}
 			}
-			// When no image was obtained, img keeps the image from the previous call, and GetImage
-			// returns that.
-			if (bitmap != null)
-				img = MelvavioUtils.CropBitmapSource(bitmap, CropRect);
+			// Without an image the label cannot be shown or printed, and the previous label's
+			// image must not stand in for it.
+			if (bitmap == null)
+				throw new Exception ("MelvavioSlpApi GetImage: the label image could not be read from the clipboard!");
+			img = MelvavioUtils.CropBitmapSource(bitmap, CropRect);
 		}
 
 		/// <summary>
