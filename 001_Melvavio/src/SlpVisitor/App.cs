@@ -166,9 +166,13 @@ namespace Melvavio.SlpVisitor
             }
 
             // Marking the exception handled stops the process from crashing. Closing the main
-            // window then ends the session after every error.
+            // window then ends the session after every error; before there is one, the
+            // application is shut down.
             e.Handled = true;
-            Current.MainWindow.Close();
+            if (Current.MainWindow != null)
+                Current.MainWindow.Close();
+            else
+                Current.Shutdown();
         }
     }
 }

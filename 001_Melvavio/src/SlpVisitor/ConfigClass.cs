@@ -339,11 +339,10 @@ namespace Melvavio.SlpVisitor
                 {
                     FileName = "Data\\SlpVisitor.config";
                     readConfig();
-                    Assembly Programm = Assembly.GetExecutingAssembly();
                     // The local variable hides the field; the next line copies it into the field.
-                    // The path is built from the assembly location, while the config file is found
-                    // relative to the working directory.
-                    string DataPath = System.IO.Path.GetDirectoryName(Programm.Location.ToString()) + "\\Data\\";
+                    // The path is the Data folder of the working directory, where the config file
+                    // was found.
+                    string DataPath = System.IO.Path.GetFullPath("Data\\");
                     this.DataPath = DataPath;
 
                 }

@@ -40,9 +40,7 @@ namespace Melvavio.Utilities
         public static string GetAssemblyVersion()
         {
             Assembly a = Assembly.GetExecutingAssembly();
-            // FullName holds the name, version, culture and public key token, not the version
-            // alone.
-            return a.FullName;
+            return a.GetName().Version.ToString();
         }
 
         /// <summary>
