@@ -470,8 +470,10 @@ namespace Melvavio.Besucherausweis
         {
             DatePicker dp = (DatePicker)TextControl;
             dp.SelectedDateFormat = DatePickerFormat.Short;
-            // The date defaults to the moment of creation.
-            dp.SelectedDate = DateTime.Now;
+            // A date given as text in the template stays; without one the date defaults to the
+            // moment of creation.
+            if (dp.SelectedDate == null)
+                dp.SelectedDate = DateTime.Now;
         }
 
 
@@ -525,7 +527,8 @@ namespace Melvavio.Besucherausweis
              {
                  throw new Melvavio.SlpVisitor.FatalException(string.Format("'{0}' ist kein gültiger ARGB-Farbwert!", bgcolor));
              }
-            g.FillRectangle(new System.Drawing.SolidBrush( col ), rec);
+            using (System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush( col ))
+                g.FillRectangle(brush, rec);
             System.Drawing.StringFormat format = new System.Drawing.StringFormat();
             // The text is centred both across and down inside the bitmap.
             format.Alignment = System.Drawing.StringAlignment.Center;
@@ -538,8 +541,13 @@ namespace Melvavio.Besucherausweis
             {
                 throw new Melvavio.SlpVisitor.FatalException(string.Format("'{0}' ist kein gültiger ARGB-Farbwert!", fntcolor));
             }
-            g.DrawString(text, font, new System.Drawing.SolidBrush(col), rec, format);
+            using (System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(col))
+                g.DrawString(text, font, brush, rec, format);
             g.Save();
+            // Only bmp is kept; the GDI objects that drew it are released.
+            format.Dispose();
+            g.Dispose();
+            font.Dispose();
         }
     }
 

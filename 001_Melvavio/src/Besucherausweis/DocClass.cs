@@ -148,13 +148,14 @@ namespace Melvavio.Besucherausweis
 						DocVordruckPicture docVordruckPicture = (DocVordruckPicture)docVordruck;
 						if (System.IO.File.Exists(docVordruckPicture.Path))
 						{
-							System.Drawing.Image vordruck = new System.Drawing.Bitmap(docVordruckPicture.Path);
-							g.DrawImage(vordruck, vorrec);
+							// Disposing the picture releases its file and GDI handle after drawing.
+							using (System.Drawing.Image vordruck = new System.Drawing.Bitmap(docVordruckPicture.Path))
+								g.DrawImage(vordruck, vorrec);
 						}
 						else if (System.IO.File.Exists(System.IO.Path.GetFileName(docVordruckPicture.Path)))
 						{
-							System.Drawing.Image vordruck = new System.Drawing.Bitmap(System.IO.Path.GetFileName(docVordruckPicture.Path));
-							g.DrawImage(vordruck, vorrec);
+							using (System.Drawing.Image vordruck = new System.Drawing.Bitmap(System.IO.Path.GetFileName(docVordruckPicture.Path)))
+								g.DrawImage(vordruck, vorrec);
 						}
 						else
 						{
@@ -168,6 +169,7 @@ namespace Melvavio.Besucherausweis
 						g.DrawImage((docVordruck as DocVordruckText).bmp, vorrec);
 					}
 					g.Save();
+					g.Dispose();
 
 					System.Windows.Forms.Clipboard.SetImage(Image); // so sieht das Ergebnis aus
 					// The clipboard is read back after a fixed 200 ms wait.
