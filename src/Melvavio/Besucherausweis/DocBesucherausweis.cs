@@ -120,9 +120,7 @@ namespace Melvavio.Besucherausweis
                     }
                 }
 
-                // The single ampersand is a non-short-circuit logical AND on two bools, so the
-                // result is the same as with &&.
-                if (Elements.Count > 1 & ChildsAreText)
+                if (Elements.Count > 1 && ChildsAreText)
                 {
                     // The free height is spread into equal gaps, one before each child: with a
                     // height of 100, three text heights of 20, and 3 children, the gap is 40/3 ≈
@@ -305,8 +303,8 @@ namespace Melvavio.Besucherausweis
 
         protected virtual void SetEventHandler()
         {
-            TextBox cb = (TextBox)TextControl;
-            cb.GotFocus         += new RoutedEventHandler(txtGotFocus);
+            TextBox tb = (TextBox)TextControl;
+            tb.GotFocus         += new RoutedEventHandler(txtGotFocus);
         }
 
         public override Point SetSizeAndPos(Point maxsize, Point pos)
@@ -514,14 +512,14 @@ namespace Melvavio.Besucherausweis
             bmp = new System.Drawing.Bitmap((int)size.X, (int)size.Y);
             System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bmp);
             System.Drawing.Rectangle rec = new System.Drawing.Rectangle(0, 0, bmp.Width, bmp.Height);
-             int fnt;
+             int argb;
 
              System.Drawing.Color col;
              // Colors are parsed as hex ARGB, so "FF000000" is opaque black; only six digits such
              // as "000000" give an alpha of 0, which is fully transparent.
-             if (Int32.TryParse(bgcolor, System.Globalization.NumberStyles.HexNumber, null, out fnt))
+             if (Int32.TryParse(bgcolor, System.Globalization.NumberStyles.HexNumber, null, out argb))
              {
-                 col = System.Drawing.Color.FromArgb( fnt );
+                 col = System.Drawing.Color.FromArgb( argb );
              }
              else
              {
@@ -533,9 +531,9 @@ namespace Melvavio.Besucherausweis
             // The text is centred both across and down inside the bitmap.
             format.Alignment = System.Drawing.StringAlignment.Center;
             format.LineAlignment = System.Drawing.StringAlignment.Center;
-            if (Int32.TryParse(fntcolor, System.Globalization.NumberStyles.HexNumber, null, out fnt))
+            if (Int32.TryParse(fntcolor, System.Globalization.NumberStyles.HexNumber, null, out argb))
             {
-                col = System.Drawing.Color.FromArgb(fnt);
+                col = System.Drawing.Color.FromArgb(argb);
             }
             else
             {

@@ -93,7 +93,7 @@ namespace Melvavio.Besucherausweis
             // label.
             string font = node.Attributes["font"].Value;
             string id = node.Attributes["id"].Value;
-            string name = node.Attributes["labeltext"].Value.ToString();
+            string name = node.Attributes["labeltext"].Value;
             string fontlabel = node.Attributes["labelfont"].Value;
 
             double height;
@@ -165,11 +165,11 @@ namespace Melvavio.Besucherausweis
         private void AddHLine(XmlNode node, DocElement parent)
         {
             int thickness = int.Parse(node.Attributes["thickness"].Value);
-            int heigth = int.Parse(node.Attributes["height"].Value);
+            int height = int.Parse(node.Attributes["height"].Value);
 
             // A line has no width of its own, so X is 0 and only its height comes from the
             // template.
-            new DocElementHLine(thickness, parent, doc).Size = new Point(0, heigth);
+            new DocElementHLine(thickness, parent, doc).Size = new Point(0, height);
         }
 
         /// <summary>
@@ -258,13 +258,13 @@ namespace Melvavio.Besucherausweis
             pos.Y = int.Parse(node.Attributes["y"].Value);
 
             string vordrucksrctext = node.InnerText;
-            string font = node.Attributes["font"].Value.ToString();
+            string font = node.Attributes["font"].Value;
             bool bold = bool.Parse(node.Attributes["bold"].Value);
             bool italic = bool.Parse(node.Attributes["italic"].Value);
             // The font size can have decimals and is parsed with the current culture's separator.
             float fontsize = float.Parse(node.Attributes["fontsize"].Value);
-            string bgcolor = node.Attributes["bgcolor"].Value.ToString();
-            string fntcolor = node.Attributes["fntcolor"].Value.ToString();
+            string bgcolor = node.Attributes["bgcolor"].Value;
+            string fntcolor = node.Attributes["fntcolor"].Value;
 
             doc.Vordrucke.Add(new DocVordruckText(size, pos, vordrucksrctext, font, bold, italic, fontsize, bgcolor, fntcolor));
         }
