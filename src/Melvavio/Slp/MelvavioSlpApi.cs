@@ -287,11 +287,10 @@ namespace Melvavio.Slp
 		private const int	SLP_BC_GS1DB_EXPANDED_STACKED		 = 36;
 
 		/// <summary>
-		/// Paper id and orientation passed on every open. 14 is the same value as Size_Euro_W, and
-		/// false is Orient_Landscape.
+		/// Paper id and orientation passed on every open.
 		/// </summary>
-		private const int SLPPAPER_ID = 14;
-		private const bool ORIENTATION = false;
+		private const int SLPPAPER_ID = Size_Euro_W;
+		private const bool ORIENTATION = Orient_Landscape;
 		#endregion
 
 		#region Member
@@ -547,7 +546,6 @@ namespace Melvavio.Slp
 			//compute start posY
 			int textHeight = SlpGetTextHeight(hFont, text);
 
-			int sizeY = MM100ToDots(size.Y);
 			// Vertical placement is half the box height minus 0.78 of the text height. A box of
 			// 1000 (118 dots at 300 dpi) with text 40 dots high gives 59 - 31.2 = 27.8, so y moves
 			// down 28 dots.
@@ -576,7 +574,7 @@ namespace Melvavio.Slp
 				return;
 			// Both values are still in 1/100 mm here, so they are compared before conversion to
 			// dots.
-			if (size.Y < (double)thickness)
+			if (size.Y < thickness)
 				throw new Exception ("MelvavioSlpApi DrawHLine: Height is less than line thickness!");
 
 			// thickness in 1/100 mm
