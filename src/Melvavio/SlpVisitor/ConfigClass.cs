@@ -72,11 +72,7 @@ namespace Melvavio.SlpVisitor
         string Language;
         static public string GetAssemblyVersion()
         {
-            string ver;
-            Assembly assem = Assembly.GetExecutingAssembly();
-            AssemblyName assemName = assem.GetName();
-            ver = assemName.Version.ToString();
-            return ver;
+            return Assembly.GetExecutingAssembly().GetName().Version.ToString();
         }
         static public string GetAppVersionText()
         {
@@ -90,7 +86,6 @@ namespace Melvavio.SlpVisitor
             FileName = null;
             PrinterName = null;
             DataPath = null;
-            GetAssemblyVersion();
             // The settings are loaded before the text table is built, because reading the file
             // sets the UI culture and the text table takes its language from that culture.
             loadConfig();
@@ -339,11 +334,9 @@ namespace Melvavio.SlpVisitor
                 {
                     FileName = "Data\\SlpVisitor.config";
                     readConfig();
-                    // The local variable hides the field; the next line copies it into the field.
                     // The path is the Data folder of the working directory, where the config file
                     // was found.
-                    string DataPath = System.IO.Path.GetFullPath("Data\\");
-                    this.DataPath = DataPath;
+                    DataPath = System.IO.Path.GetFullPath("Data\\");
 
                 }
                 else

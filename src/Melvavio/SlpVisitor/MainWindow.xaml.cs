@@ -39,8 +39,6 @@ namespace Melvavio.SlpVisitor
         /// </summary>
         private void Window_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            Window w = (Window)sender;
-            double width = w.Width;
         }
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)

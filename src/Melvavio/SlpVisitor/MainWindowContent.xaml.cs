@@ -36,7 +36,7 @@ namespace Melvavio.SlpVisitor
     /// <summary>
     /// Interaction logic for MainWindowContent.xaml
     /// </summary>
-    public partial class MainWindowContent : System.Windows.Controls.UserControl, ISettings // UserControl
+    public partial class MainWindowContent : System.Windows.Controls.UserControl, ISettings
     {
         private DocClass doc;
         private IPrinterInterface slpapi;
@@ -51,10 +51,7 @@ namespace Melvavio.SlpVisitor
 
         public static String GetAssemblyVersion()
         {
-            String myVersion;
-            System.Reflection.Assembly myAssembly = System.Reflection.Assembly.GetExecutingAssembly();
-            myVersion = myAssembly.GetName().Version.ToString();
-            return myVersion;
+            return System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
         }
 
         #region Konstruktor
@@ -317,16 +314,16 @@ namespace Melvavio.SlpVisitor
             foreach(object ob in doc.VariableFields.Keys)
             {
                 string varName = ob.ToString();
-                VariableField var = (VariableField)doc.VariableFields[varName];
+                VariableField field = (VariableField)doc.VariableFields[varName];
 
 
                 Control control;
 
                 // A label is placed on the row of the text field added just before it (Row - 1),
                 // so labels must follow their field in key order.
-                if (var.Field == FieldType.Label)
+                if (field.Field == FieldType.Label)
                 {
-                    control = var.Element.GetLabelControl();
+                    control = field.Element.GetLabelControl();
                     if (control != null)
                     {
                         Grid.SetRow(control    , Row - 1);
@@ -335,13 +332,13 @@ namespace Melvavio.SlpVisitor
                         control.Style = (Style)Resources["labelStyle"];
 
                         int index = ElementGrid.Children.Add(control);
-                        var.Element.SetLabelControl((Control)ElementGrid.Children[index]);
+                        field.Element.SetLabelControl((Control)ElementGrid.Children[index]);
                     }
                 }
                 else
                 {
 
-                    control = var.Element.GetTextControl();
+                    control = field.Element.GetTextControl();
 
                     // A row is added only when needed, so a row is created for each text field and
                     // none for labels.
@@ -364,7 +361,7 @@ namespace Melvavio.SlpVisitor
                     }
 
                     int index = ElementGrid.Children.Add(control);
-                    var.Element.SetTextControl((Control)ElementGrid.Children[index]);
+                    field.Element.SetTextControl((Control)ElementGrid.Children[index]);
                 }
             }
 

@@ -72,14 +72,7 @@ namespace Melvavio.Utilities
         /// <returns>cropped Bitmap</returns>
         public static BitmapSource CropBitmapSource(BitmapSource bmpsrc, Int32Rect CropRect)
         {
-            try
-            {
-                return new CroppedBitmap(bmpsrc, CropRect);
-            }
-            catch (Exception)
-            {
-                throw;
-            }
+            return new CroppedBitmap(bmpsrc, CropRect);
         }
     }
 }
