@@ -147,7 +147,7 @@ namespace Melvavio.SlpVisitorDesigner
                     break;
 
                 default:
-                    throw new NotImplementedException(string.Format("SelectLayout {0},p"));
+                    throw new NotImplementedException(string.Format("SelectLayout {0}", p));
             }
         }
 
@@ -320,10 +320,10 @@ namespace Melvavio.SlpVisitorDesigner
 
                     break;
                 case LayoutStyles.half:
-                    xmlContent = LabelLayout.GetXml((3800).ToString(), (3800).ToString());
+                    xmlContent = LabelLayout.GetXml("3800", "3800");
                     break;
                 case LayoutStyles.twothirds:
-                    xmlContent = LabelLayout.GetXml((((double)4750)).ToString(),((double)2850).ToString());
+                    xmlContent = LabelLayout.GetXml("4750", "2850");
                     break;
 
                 default:
@@ -382,14 +382,12 @@ namespace Melvavio.SlpVisitorDesigner
  
         private void backward_Click(object sender, RoutedEventArgs e)
         {
-            int newIndex = tabcontrol.SelectedIndex;
-            tabcontrol.SelectedIndex = newIndex - 1;
+            tabcontrol.SelectedIndex -= 1;
         }
 
         private void forward_Click(object sender, RoutedEventArgs e)
         {
-            int newIndex = tabcontrol.SelectedIndex;
-            tabcontrol.SelectedIndex = newIndex + 1;
+            tabcontrol.SelectedIndex += 1;
         }
 
         private void tabcontrol_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -401,14 +399,14 @@ namespace Melvavio.SlpVisitorDesigner
             // taken for tab changes.
             if (e.AddedItems.Count > 0 && typeof(TabItem) == e.AddedItems[0].GetType() )
             {
-                if ((e.AddedItems[0] as TabItem).Name.ToString() == "PreviewTab")
+                if ((e.AddedItems[0] as TabItem).Name == "PreviewTab")
                 {
                     // Entering the Preview tab rebuilds the preview from the current template,
                     // layout and fields.
                     GetLabelLayoutXML();
                     
                 }
-                else if ((e.AddedItems[0] as TabItem).Name.ToString()=="SaveTab")
+                else if ((e.AddedItems[0] as TabItem).Name == "SaveTab")
                 {
                     // Entering the Save tab reloads the list of templates already saved.
                     FillTemplateList();
@@ -424,7 +422,7 @@ namespace Melvavio.SlpVisitorDesigner
         {
             lbTemplates.Items.Clear();
            
-            string dataPath = ((IConfigInterface)Config).getDataPath();
+            string dataPath = Config.getDataPath();
             string[] files=Directory.GetFiles(dataPath, "*." + ((IConfigInterface)Config).getFileExtension());
             foreach (string file in files)
             {
@@ -485,9 +483,7 @@ namespace Melvavio.SlpVisitorDesigner
             string fullFilename = conf.getDataPath() + filename + "." + conf.getFileExtension();
             if (File.Exists(fullFilename))
             {
-                MessageBoxButton message = MessageBoxButton.YesNo;
-                MessageBoxImage icon = MessageBoxImage.Warning;
-                MessageBoxResult res = MessageBox.Show(conf.getText("AskOverwrite"), "SlpVisitor", message, icon);
+                MessageBoxResult res = MessageBox.Show(conf.getText("AskOverwrite"), "SlpVisitor", MessageBoxButton.YesNo, MessageBoxImage.Warning);
                 if (res != MessageBoxResult.Yes)
                 {
                     save = false;
@@ -502,8 +498,7 @@ namespace Melvavio.SlpVisitorDesigner
                 GetLabelLayoutXML();
                 XmlDocument doc = Preview.getXmlDocument();
 
-                XmlNode xmlNode = doc.GetElementsByTagName("Vorlage")[0];
-                XmlElement node = (XmlElement)xmlNode;
+                XmlElement node = (XmlElement)doc.GetElementsByTagName("Vorlage")[0];
                 // The Vorlage element records the designer version and the Preview's fine mode and
                 // density settings.
                 node.SetAttribute ("Version", DesignerMainWindow.GetAssemblyVersion()); 
