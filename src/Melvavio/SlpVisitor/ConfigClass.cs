@@ -72,7 +72,7 @@ namespace Melvavio.SlpVisitor
         string Language;
         static public string GetAssemblyVersion()
         {
-            return Assembly.GetExecutingAssembly().GetName().Version.ToString();
+            return Utilities.MelvavioUtils.GetAssemblyVersion();
         }
         static public string GetAppVersionText()
         {

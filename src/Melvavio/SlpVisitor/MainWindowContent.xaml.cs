@@ -51,7 +51,7 @@ namespace Melvavio.SlpVisitor
 
         public static String GetAssemblyVersion()
         {
-            return System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
+            return Utilities.MelvavioUtils.GetAssemblyVersion();
         }
 
         #region Konstruktor
